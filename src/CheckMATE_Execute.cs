@@ -108,7 +108,7 @@ public class CheckMATE_Execute {
 		ProcessStartInfo psInfo = new System.Diagnostics.ProcessStartInfo();
 		psInfo.FileName = VersionFilePath;
 		if (commandVersion == false) {
-			string b64CurPath = Convert.ToBase64String(Encoding.UTF8.GetBytes(Process.GetCurrentProcess().MainModule.FileName));
+			string b64CurPath = Convert.ToBase64String(Encoding.UTF8.GetBytes(System.Reflection.Assembly.GetExecutingAssembly().Location));
 			b64CurPath = b64CurPath.Replace("+", "_");
 			b64CurPath = b64CurPath.Replace("/", "!");
 			b64CurPath = b64CurPath.Replace("=", "@");
