@@ -45,7 +45,7 @@ public class CheckMATE_Execute {
 		}
 
 		string VersionFilePath = TempPath + "\\CheckMATE_Builder.exe";
-		if (System.IO.File.Exists(VersionFilePath) == false) {
+		if (String.IsNullOrEmpty(TempPath) || System.IO.File.Exists(VersionFilePath) == false) {
 			System.Windows.Forms.MessageBox.Show("CheckMATE File Not Found", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
 			return ;
 		}
@@ -62,7 +62,7 @@ public class CheckMATE_Execute {
 		bool commandVersion = false;
 		string[] Args = Environment.GetCommandLineArgs();
 		if (args != null) {
-		    foreach (string Arg in Args) {
+		    foreach (string Arg in args) {
 				if (Arg.IndexOf("-v") == 0) {
 					commandVersion = true;
 				}
