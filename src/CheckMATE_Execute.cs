@@ -60,7 +60,6 @@ public class CheckMATE_Execute {
 		String sID = "5e125ab16f378b287877b2475b7206db";
 
 		bool commandVersion = false;
-		string[] Args = Environment.GetCommandLineArgs();
 		if (args != null) {
 		    foreach (string Arg in args) {
 				if (Arg.IndexOf("-v") == 0) {
