@@ -86,8 +86,8 @@ public class CheckMATE_Execute {
 			sPath = sPath + "\\" + sID; 
 
 			//Read Zip
-			System.Reflection.Assembly a = System.Reflection.Assembly.GetExecutingAssembly();
-			using (Stream sInput = a.GetManifestResourceStream(sID + ".zip")) {
+			System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
+			using (Stream sInput = assembly.GetManifestResourceStream(sID + ".zip")) {
 				using (FileStream output = new FileStream(sPath, System.IO.FileMode.Create)) {
 					byte[] buffer = new byte[1024];
 					while (true) {
